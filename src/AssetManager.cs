@@ -1,0 +1,494 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Singleton loader that keeps at most mMaxCount bundle loads running at once; further requests
+/// wait in a queue ordered by asset type and request order.
+/// </summary>
+public class AssetManager : MonoBehaviour
+{
+    protected static AssetManager mInst = null;
+
+    public static AssetManager instance
+    {
+        get
+        {
+            if (mInst == null)
+            {
+                GameObject go = new GameObject("AssetManager");
+                DontDestroyOnLoad(go);
+                Transform tran = go.transform;
+                tran.localPosition = Vector3.zero;
+                tran.localEulerAngles = Vector3.zero;
+                tran.localScale = Vector3.one;
+                mInst = go.AddComponent<AssetManager>();
+                // Init starts loading the manifest bundle at once, so GetAllDependencies is usable
+                // only after WaitInit finishes.
+                mInst.Init();
+            }
+            return mInst;
+        }
+    }
+
+    /// <summary>
+    /// Each RyAsset is in exactly one of these lists: waiting, then loading, then loaded; FindAsset
+    /// searches all three so a path is never loaded twice.
+    /// </summary>
+    protected List<RyAsset> mAssetsWating = new List<RyAsset>();
+    protected List<RyAsset> mAssetsLoading = new List<RyAsset>();
+    protected List<RyAsset> mAssetsLoaded = new List<RyAsset>();
+    protected int mMaxCount = 4;
+
+    private AssetBundleManifest mainfest = null;
+    public string fileListStr;
+    public string versionStr;
+
+    /// <summary>
+    /// mPRI rises on every LoadAsset call, so a later request gets a higher PRI.
+    /// </summary>
+    protected int mCurrentPRI;
+
+    protected long mPRI;
+
+    private bool init = false;
+
+    public AssetManager()
+    {
+    }
+
+    public void Init()
+    {
+        init = false;
+        // The "data" bundle holds the AssetBundleManifest that GetAllDependencies needs.
+        LoadAsset("data", AssetPathType.Type_RunAssets, (RyAsset ryAsset) => {
+            mainfest = ryAsset.AssetBundle.LoadAsset<AssetBundleManifest>("AssetBundleManifest");
+            init = true;
+        });
+    }
+
+    /// <summary>
+    /// When the packaged version is newer than the one in the data folder, copies every packaged
+    /// file that is new or has a changed MD5, then overwrites version.txt and files.txt.
+    /// </summary>
+    public void checkLocalPath()
+    {
+        string versionFileName = "version.txt";
+
+        if (Singleton<AssetPath>.GetInstance().LocalFileExistEx(versionFileName))
+        {
+            // 得到本地版本号version
+            string localFileUrl = string.Format("{0}{1}", Singleton<AssetPath>.GetInstance().localPath, versionFileName);
+            // WWW is read without being awaited, so the text is assumed to be available at once
+            // for these local paths.
+            WWW localFilewww = new WWW(localFileUrl);
+            string localVersionStr = localFilewww.text;
+            Debug.Log("localVersionStr: " + localVersionStr);
+
+            // 得到asset目录中version
+            string streamAssetsFileUrl = string.Format("{0}{1}", Singleton<AssetPath>.GetInstance().streamingAssetsPath, versionFileName);
+            WWW streamAssetsFilewww = new WWW(streamAssetsFileUrl);
+            string streamVersionStr = streamAssetsFilewww.text;
+            Debug.Log("streamVersionStr: " + streamVersionStr);
+
+            // 得到两个PATH下Version号
+
+            string[] localVersion = localVersionStr.Split(new char[] { '.' });
+            string[] streamVersion = streamVersionStr.Split(new char[] { '.' });
+
+            int localV1 = int.Parse(localVersion[0]);
+            int localV2 = int.Parse(localVersion[1]);
+            int localV3 = int.Parse(localVersion[2]);
+            int streamV1 = int.Parse(streamVersion[0]);
+            int streamV2 = int.Parse(streamVersion[1]);
+            int streamV3 = int.Parse(streamVersion[2]);
+
+            // Compared part by part, so 1.10.0 is newer than 1.9.5, which a string compare would
+            // get wrong.
+            bool isStreamVersionBig = false;
+            if (streamV1 > localV1)
+            {
+                isStreamVersionBig = true;
+            }
+            else if (streamV1 == localV1)
+            {
+                if (streamV2 > localV2)
+                {
+                    isStreamVersionBig = true;
+                }
+                else if (streamV2 == localV2)
+                {
+                    if (streamV3 > localV3)
+                    {
+                        isStreamVersionBig = true;
+                    }
+                }
+            }
+
+            if (isStreamVersionBig)
+            {
+                // 得到两个PATH下MD5
+
+                // 下载dataList
+                string localDataListUrl = string.Format("{0}{1}", Singleton<AssetPath>.GetInstance().localPath, "files.txt");
+                WWW localDataListWWW = new WWW(localDataListUrl);
+                string localDataListStr = localDataListWWW.text;
+
+                // 下载resList
+                string streamAssetsDataListUrl = string.Format("{0}{1}", Singleton<AssetPath>.GetInstance().streamingAssetsPath, "files.txt");
+                WWW streamDataListWWW = new WWW(streamAssetsDataListUrl);
+                string streamDataListStr = streamDataListWWW.text;
+
+                // Each line is "path|md5"; a trailing "\r" from CRLF files would become part of
+                // the md5 and force a copy.
+                string[] localDataList = localDataListStr.Split(new char[] { '\n' });
+                string[] streamDataList = streamDataListStr.Split(new char[] { '\n' });
+
+                for (int i = 0; i < streamDataList.Length; i++)
+                {
+                    if (streamDataList[i] != null && streamDataList[i] != "")
+                    {
+                        Debug.Log("streamList: " + streamDataList[i]);
+
+                        string[] streamData = streamDataList[i].Split(new char[] { '|' });
+
+                        string streamFilePath = streamData[0];
+                        string serverMd5Str = streamData[1];
+                        bool matching = false;
+
+                        bool isUpdate = true;
+
+                        // A local file counts as current only if its path matches and its MD5 is
+                        // equal; otherwise it is treated as changed.
+                        for (int j = 0; j < localDataList.Length; j++)
+                        {
+                            string[] localData = localDataList[j].Split(new char[] { '|' });
+                            if (localData.Length < 2)
+                            {
+                                continue;
+                            }
+
+                            string localFilePath = localData[0];
+                            string localMd5Str = localData[1];
+
+                            if (localFilePath == streamFilePath)
+                            {
+                                matching = true;
+                                if (localMd5Str == serverMd5Str)
+                                {
+                                    isUpdate = false;
+                                }
+                                break;
+                            }
+                        }
+                        // 版本不匹配
+                        if (matching == false || matching == true && isUpdate == true)
+                        {
+                            // 在localPath下面不能建立目录
+                            string copyfoldPath = string.Format("{0}{1}", Application.persistentDataPath + "/", streamFilePath);
+                            string copycurrPath = string.Format("{0}{1}", Singleton<AssetPath>.GetInstance().streamingAssetsPath, streamFilePath);
+
+
+                            WWW copyDataWWW = new WWW(copycurrPath);
+                            WriteFile(copyfoldPath, new LuaInterface.LuaByteBuffer
+                              (copyDataWWW.bytes));
+                        }
+
+
+                    }
+                }
+
+                // copy file list
+                string fileListPath = string.Format("{0}{1}", Application.persistentDataPath + "/", "version.txt");
+                string fileVersionPath = string.Format("{0}{1}", Singleton<AssetPath>.GetInstance().streamingAssetsPath, "version.txt");
+                WriteFile(fileListPath, new LuaInterface.LuaByteBuffer(
+                    new WWW(fileVersionPath).bytes));
+
+
+                string fileVersionPath2 = string.Format("{0}{1}", Singleton<AssetPath>.GetInstance().streamingAssetsPath, "files.txt");
+                string fileVersionPath3 = string.Format("{0}{1}", Application.persistentDataPath + "/", "files.txt");
+                WriteFile(fileVersionPath3, new LuaInterface.LuaByteBuffer(
+                    new WWW(fileVersionPath2).bytes));
+            }
+        }
+    }
+
+    public IEnumerator WaitInit()
+    {
+        while (!init)
+        {
+            yield return 0;
+        }
+
+    }
+
+
+    /// <summary>
+    /// The asset itself comes first, then its dependencies, so GetAsset(0) on the batch is the
+    /// requested bundle.
+    /// </summary>
+    public List<string> GetAllDependencies(string name)
+    {
+        List<string> list = new List<string>();
+        list.Add(name);
+        list.AddRange(mainfest.GetAllDependencies(name));
+        return list;
+    }
+
+    public RyAsset LoadAsset(string path, AssetPathType pathType,
+        AssetComplete completeFun = null, AssetType assetType = AssetType.Default)
+    {
+        if (string.IsNullOrEmpty(path))
+        {
+            return null;
+        }
+
+        RyAsset asset = FindAsset(path, pathType);
+        if (asset == null)
+        {
+            return null;
+        }
+        //依次加载和卸载
+        asset.PRI = mPRI++;
+        asset.assetType = assetType;
+        // Finished assets call back at once; others call back from BeginLoad once loading ends.
+        if (asset.IsDone)
+        {
+            if (completeFun != null)
+            {
+                completeFun(asset);
+            }
+        }
+        else
+        {
+            asset.completeHandler += completeFun;
+        }
+
+        return asset;
+    }
+
+    public BatchAsset LoadBatchAsset(List<string> paths, AssetPathType pathType,
+        BatchComplete completeFun = null, AssetType assetType = AssetType.Default)
+    {
+        BatchAsset asset = BatchAsset.CreateBatch(paths, pathType, completeFun, assetType);
+        return asset;
+    }
+
+    protected RyAsset FindAsset(string path, AssetPathType pathType)
+    {
+        if (string.IsNullOrEmpty(path))
+        {
+            return null;
+        }
+
+        for (int i = 0; i < mAssetsLoaded.Count; ++i)
+        {
+            RyAsset asset = mAssetsLoaded[i];
+            if (asset == null)
+            {
+                continue;
+            }
+
+            if (string.Equals(path, asset.assetUrl))
+            {
+
+                return asset;
+            }
+        }
+
+        for (int i = 0; i < mAssetsLoading.Count; ++i)
+        {
+            RyAsset asset = mAssetsLoading[i];
+            if (asset == null)
+            {
+                continue;
+            }
+
+            if (string.Equals(path, asset.assetUrl))
+            {
+
+                return asset;
+            }
+        }
+
+        for (int i = 0; i < mAssetsWating.Count; ++i)
+        {
+            RyAsset asset = mAssetsWating[i];
+            if (asset == null)
+            {
+                continue;
+            }
+
+            if (string.Equals(path, asset.assetUrl))
+            {
+                return asset;
+            }
+        }
+
+        RyAsset ryAsset = new RyAsset();
+        ryAsset.assetUrl = path;
+        ryAsset.pathType = pathType;
+        // LoadNext is added before any caller handler, so the next queued load starts before
+        // caller callbacks run.
+        ryAsset.completeHandler += new AssetComplete(LoadNext);
+        // At most mMaxCount (4) loads run together; the rest wait for LoadNext.
+        if (mAssetsLoading.Count < mMaxCount)
+        {
+            StartCoroutine(ryAsset.BeginLoad());
+            mAssetsLoading.Add(ryAsset);
+        }
+        else
+        {
+            mAssetsWating.Add(ryAsset);
+        }
+
+        return ryAsset;
+    }
+
+    protected void LoadNext(RyAsset asset)
+    {
+        if (asset == null)
+        {
+            return;
+        }
+
+        if (mAssetsLoading.Contains(asset))
+        {
+            mAssetsLoading.Remove(asset);
+        }
+
+        mAssetsLoaded.Add(asset);
+
+        if (mAssetsWating.Count <= 0)
+        {
+            return;
+        }
+        // Higher assetType first, then higher PRI, meaning the most recent request; equal items
+        // compare as 1 both ways, so their order is not stable.
+        mAssetsWating.Sort((RyAsset left, RyAsset right) => {
+            if (left.assetType > right.assetType)
+            {
+                return -1;
+            }
+            else if (left.PRI > right.PRI)
+            {
+                return -1;
+            }
+            return 1;
+        });
+
+
+        RyAsset nextAsset = mAssetsWating[0];
+        mAssetsWating.RemoveAt(0);
+
+        mAssetsLoading.Add(nextAsset);
+        StartCoroutine(nextAsset.BeginLoad());
+    }
+
+    /// <summary>
+    /// Creates missing parent folders, then overwrites the whole file.
+    /// </summary>
+    public void WriteFile(string path, LuaInterface.LuaByteBuffer luaBuffer)
+    {
+        string foldPath = System.IO.Path.GetDirectoryName(path);
+        if (!Directory.Exists(foldPath) && foldPath != null)
+            Directory.CreateDirectory(foldPath);
+
+        FileStream file = File.Create(path);
+        file.Write(luaBuffer.buffer, 0, luaBuffer.buffer.Length);
+        file.Close();
+        file.Dispose();
+    }
+
+    public void FileCopy(string source, string target)
+    {
+        using (FileStream fs = new FileStream(source, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+        {
+            // 5 MB buffer; the file is copied in chunks, so files of any size work.
+            byte[] b = new byte[1024 * 1024 * 5]; //缓冲区 大一点的话  速度会快
+
+            int r = fs.Read(b, 0, b.Length);
+            using (FileStream wl = new FileStream(target, FileMode.Create, FileAccess.Write))
+            {
+                while (r > 0)
+                {
+                    wl.Write(b, 0, r); //写入文件
+                    r = fs.Read(b, 0, b.Length);
+                }
+                wl.Close();
+            }
+            fs.Close();
+        }
+
+    }
+
+    public UnityEngine.Object LoadAssetSpriteSync(string resPath)
+    {
+        UnityEngine.Object o = null;
+        return o;
+
+    }
+    public void LoadAssetSpriteAsync(string altasName, string spriteName, LuaInterface.LuaFunction func)
+    {
+        StartCoroutine(LoadSpriteSprite(altasName, spriteName, func));
+    }
+    private IEnumerator LoadSpriteSprite(string altasName, string spriteName, LuaInterface.LuaFunction func)
+    {
+        // Bundle names are lower-cased to match the manifest entries.
+        List<string> pathList = GetAllDependencies(altasName.ToLower());
+        BatchAsset batchAsset = LoadBatchAsset(pathList, AssetPathType.Type_RunAssets, null, AssetType.Default);
+        yield return StartCoroutine(batchAsset.Wating());
+        // Loads all objects from each finished bundle so dependencies are ready before the sprite
+        // is read.
+        batchAsset.LoadAll();
+
+        RyAsset ryAsset = batchAsset.GetAsset(0);
+        UnityEngine.Object o = ryAsset.AssetBundle.LoadAsset(spriteName);
+        if (func != null)
+        {
+            func.Call(o);
+        }
+
+    }
+    public void SetNativeSize(UnityEngine.Object obj)
+    {
+        if (obj is Image)
+        {
+            Image img = obj as Image;
+            img.SetNativeSize();
+        }
+    }
+
+    public void DestroyLoadedAsset(RyAsset asset)
+    {
+        if (asset == null && asset.RefCount <= 0)
+        {
+            return;
+        }
+
+        if (!mAssetsLoaded.Contains(asset))
+        {
+            return;
+        }
+        mAssetsLoaded.Remove(asset);
+
+    }
+}
+
+/// <summary>
+/// Chooses which base folder from AssetPath a relative asset path is resolved against.
+/// </summary>
+public enum AssetPathType
+{
+    Type_Nothing,
+    Type_StreamingAssets,
+    Type_StreamingAssetsBundle,
+    Type_Local,
+    Type_LocalBundle,
+    Type_Server,
+    Type_LocalNoWWW,
+    Type_RunAssets,
+}
