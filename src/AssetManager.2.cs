@@ -5,12 +5,9 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using CodeStage.AntiCheat.ObscuredTypes;
 using LuaInterface;
-using UnityEngine.Networking;
 
 public partial class RyAsset : YieldInstruction {
-	public ObscuredInt refCount { get; set; }
 	/// <summary>
 	/// True only once at least one asset object has been collected, so a bundle that loaded but
 	/// yielded no objects still reads as not initialised.
@@ -25,11 +22,11 @@ public partial class RyAsset : YieldInstruction {
 	}
 	
 	/// <summary>
-	/// Ignores both the bundle held by this instance and the type argument; it loads through the
-	/// manager's synchronous path by name and records any non-null result.
+	/// Loads the named asset from this instance's own bundle, ignoring the type argument, and
+	/// records any non-null result.
 	/// </summary>
 	public UnityEngine.Object AssetLoad(string name, AssetType type) {
-		var o = AssetManager.instance.LoadAssetSpriteSync(name);
+		var o = assetBundle.LoadAsset(name);
 		if (o != null) {
 			objects.Add(o);
 		}
@@ -38,7 +35,7 @@ public partial class RyAsset : YieldInstruction {
 
     public UnityEngine.Object AssetLoad(string name)
     {
-        var o = AssetManager.instance.LoadAssetSpriteSync(name);
+        var o = assetBundle.LoadAsset(name);
         if (o != null)
         {
             objects.Add(o);
@@ -104,228 +101,7 @@ public partial class RyAsset : YieldInstruction {
     }
 }
 
-/// <summary>
-/// isInit is set by LoadBatchAsset only when every expected bundle has reported in.
-/// </summary>
-public class BatchAsset {
-	public bool isInit = false;
-	public List<RyAsset> assets = new List<RyAsset>();
-}
-
-/// <summary>
-/// 资源管理器.
-/// </summary>
 public partial class AssetManager : MonoBehaviour {
-    //定义静态单例模式
-    public static AssetManager instance { get; private set; }
-
-	AssetBundle assetBundle;
-	AssetBundleManifest manifest = null;
-	public string fileListStr;
-	public string versionStr;
-
-
-    // Awake方法
-    void Awake() {
-        // The last AssetManager to wake becomes the static instance that the rest of this file and
-        // Lua reach through.
-        instance = this;
-    }
-
-	/// <summary>
-	/// 初始化
-	/// </summary>
-	public void Init() {
-        DontDestroyOnLoad(gameObject);
-	}
-
-	/// <summary>
-	/// 校验一个本地文件路径，如果没有就从StreamAsset里面进行复制
-	/// </summary>
-	public void checkLocalPath() {
-		// Each list file is copied from streaming assets only when absent, so an existing local
-		// copy is never overwritten here.
-		string versionPath = AssetPath.instance.getVersionAndFileListPath("version.text");
-		if (!AssetPath.instance.LocalFileExist(versionPath)) {
-			LoadFileFromStreamingAssets("version.text");
-		}
-		string fileListPath = AssetPath.instance.getVersionAndFileListPath("FileList.text");
-		if (!AssetPath.instance.LocalFileExist(fileListPath)) {
-			LoadFileFromStreamingAssets("FileList.text");
-		}
-		string crcFileListPath = AssetPath.instance.getVersionAndFileListPath("CrcFileList.txt");
-		if (!AssetPath.instance.LocalFileExist(crcFileListPath)) {
-			LoadFileFromStreamingAssets("CrcFileList.txt");
-		}
-
-		// The bundle check uses LocalFileExistEx, which always reports false on WebGL, so the copy
-		// is attempted there every time.
-		string bundlePath = AssetPath.instance.localBundlePath + "And";
-		if (!AssetPath.instance.LocalFileExistEx(bundlePath)) {
-			LoadFileFromStreamingAssets("And");
-		}
-	}
-	
-	/// <summary>
-	/// 需要等待初始化
-	/// </summary>
-	/// <returns></returns>
-	public IEnumerator WaitInit() {
-		string tmpFileListPath = AssetPath.instance.getVersionAndFileListPath("FileList.text");
-		// When a list file is missing the matching string keeps its previous value, and LoadAsset
-		// later refuses to load if fileListStr is still empty.
-		if (File.Exists(tmpFileListPath)) {
-			StreamReader fileListReader = File.OpenText(tmpFileListPath);
-			fileListStr = fileListReader.ReadToEnd().Trim();
-		}
-		string tmpVersionPath = AssetPath.instance.getVersionAndFileListPath("version.text");
-		if (File.Exists(tmpVersionPath)) {
-			StreamReader versionReader = File.OpenText(tmpVersionPath);
-			versionStr = versionReader.ReadToEnd().Trim();
-		}
-
-		// Waits one frame between reading the text files and requesting the manifest bundle.
-		yield return null;
-
-		string path = AssetPath.instance.localBundlePath;
-
-		var uwr = UnityWebRequestAssetBundle.GetAssetBundle(path);
-		yield return uwr.SendWebRequest();
-		assetBundle = DownloadHandlerAssetBundle.GetContent(uwr);
-		// On failure manifest stays null, and GetAllDependencies will then throw.
-		if (assetBundle != null) {
-			manifest = assetBundle.LoadAsset<AssetBundleManifest>("AssetBundleManifest");
-		} else {
-            Debug.Log("获取本地目录路径为 " + path);
-			Debug.LogError("Local message is null");
-			Debug.LogError(uwr.error);
-		}
-
-	}
-	
-
-
-    /// <summary>
-    /// 获取所有的依赖
-    /// </summary>
-    /// <returns>The all dependencies.</returns>
-    /// <param name="path">AssetBundle名称.</param>
-    public List<string> GetAllDependencies(string path) {
-		// Requires WaitInit to have finished with a loaded manifest.
-		string[] strArray = manifest.GetAllDependencies(path);
-		return new List<string>(strArray);
-	}
-	
-	/// <summary>
-	/// 下载一个文件的协程
-	/// </summary>
-	/// <returns>下载协程.</returns>
-	/// <param name="uwr">UnityWebRequest.</param>
-	/// <param name="callback">下载完成，完成后的回调.</param>
-	IEnumerator DownloadHandlerIE(UnityWebRequest uwr, Action<UnityWebRequest> callback) {
-		// The callback runs after the request finishes whether it succeeded or failed; callers
-		// must check error themselves.
-		yield return uwr.SendWebRequest();
-
-        if (callback != null) {
-            callback(uwr);
-        }
-    }
-
-
-	/// <summary>
-	/// 读取一个AB文件
-	/// </summary>
-	/// <returns>AssetBundle.</returns>
-	/// <param name="path">AB资源对应的名字.</param>
-	public RyAsset LoadAsset(string path, AssetPathType pathType, AssetComplete callback = null, AssetType type = AssetType.Default) { 
-		if (string.IsNullOrEmpty(fileListStr)) {
-			Debug.LogError("fileListStr is null or empty : " + path);
-            // An empty file list returns a fresh empty asset instead of null, unlike the not-found
-            // case below.
-            return new RyAsset();
-		}
-		// Presence is checked by plain substring search for the name followed by a space, so a
-		// name that ends another listed entry also matches.
-		int index = fileListStr.IndexOf(path + " ");
-        Debug.Log("查找本地文件 : "+index);
-		// Returns immediately with an unfinished asset; isDone is set only after a successful
-		// download, and is never set on error.
-		if (index >= 0) {
-			RyAsset asset = new RyAsset();
-			var assetPath = AssetPath.instance.GetBasePath(pathType);
-			assetPath += path;
-			var uwr = UnityWebRequestAssetBundle.GetAssetBundle(assetPath);
-			StartCoroutine(
-				DownloadHandlerIE(uwr, (UnityWebRequest www)=>{
-					if (string.IsNullOrEmpty(www.error)) {
-						AssetBundle assetBundle =  DownloadHandlerAssetBundle.GetContent(www);
-						asset.Init(assetBundle);
-						
-						// The same file list is searched again to see if the entry is marked as
-						// scenes.
-						if (fileListStr.IndexOf(path + " Scenes") >= 0) {
-							asset.AssetLoad(path, AssetType.Scenes);
-						}
-
-						if (callback != null) {
-							callback(asset);
-						}
-
-						asset.isDone = true;
-					} else {
-						Debug.LogError("error info :" + www.error);
-					}
-				})
-			);
-			
-			return asset;
-		} else {
-			Debug.LogError("not find file in File list : " + path);
-		}
-		return null;
-	}
-
-    /// <summary>
-    /// Loads the name of the batch asset.
-    /// </summary>
-    /// <returns>The batch asset.</returns>
-    /// <param name="assetNameArray">Asset name array.</param>
-    public BatchAsset LoadBatchAsset(List<string> assetNameArray, AssetPathType pathType, BatchComplete callback = null, AssetType type = AssetType.Default) {
-		BatchAsset batchAsset = new BatchAsset();
-		// Expected count starts at the list size and is lowered for blank names and names
-		// LoadAsset rejects, e.g. 5 names with 1 blank and 1 unknown give 3.
-		uint len = (uint)assetNameArray.Count;
-		for (int i = 0; i < assetNameArray.Count; i++) {
-			string name = assetNameArray[i];
-			if (string.IsNullOrEmpty(name)) {
-				len -= 1;
-				continue;
-			}
-			RyAsset asset = AssetManager.instance.LoadAsset(name, pathType, null, type);
-			if (asset == null) {
-				len -= 1;
-				continue;
-			}
-			asset.AddCoroutine(AssetManager.instance, nowAsset => {
-				// Bundles that load with no objects are never counted, so the batch then never
-				// completes and its callback never runs.
-				if (nowAsset.isInit) {
-					batchAsset.assets.Add(nowAsset);
-					// If every name is skipped, len is zero and the callback is never called,
-					// since no asset ever reports in.
-					if (batchAsset.assets.Count == len) {
-						batchAsset.isInit = true;
-						if (callback != null) {
-							callback(batchAsset);
-						}
-					}
-				}
-			});
-		}
-		return batchAsset;
-	}
-
 	/// <summary>
 	/// 写入一个文件
 	/// </summary>
@@ -404,11 +180,13 @@ public partial class AssetManager : MonoBehaviour {
         {
             return null;
         }
-        int index = fileListStr.IndexOf(path + " ");
+        // Each line of the file list is "path|md5", so the name is looked for followed by "|".
+        int index = fileListStr.IndexOf(path + "|");
         if (index >= 0)
         {
             RyAsset asset = new RyAsset();
-            var assetPath = AssetPath.instance.GetBasePath(AssetPathType.localFilePath);
+            // Read where RyAsset.BeginLoad reads a Type_RunAssets bundle.
+            var assetPath = AssetPath.instance.GetBasePath(AssetPath.instance.LocalFileExist(path) ? AssetPathType.localFilePath : AssetPathType.Type_StreamingAssetsBundle);
             assetPath += path;
             // The bundle is loaded from disk and never unloaded here, so loading the same path
             // twice fails while the first bundle is still loaded.
@@ -441,56 +219,6 @@ public partial class AssetManager : MonoBehaviour {
     
 
 	/// <summary>
-	/// 加载精灵
-	/// </summary>
-	/// <param name="path">Path.</param>
-	/// <param name="type">Type.</param>
-	/// <param name="luaFunc">Lua func.</param>
-	public void LoadAssetSpriteAsync(string path, string type, LuaFunction luaFunc) {
-		if (string.IsNullOrEmpty(fileListStr)) {
-			Debug.Log("111执行"+ path);
-			return;
-		}
-		// As in LoadAsset, a match is a substring search for the name plus a space.
-		int index = fileListStr.IndexOf(path + " ");
-		if (index >= 0) {
-			RyAsset asset = new RyAsset();
-			var assetPath = AssetPath.instance.GetBasePath(AssetPathType.localFilePath);
-			assetPath += path;
-			var uwr = UnityWebRequestAssetBundle.GetAssetBundle(assetPath);
-			StartCoroutine(
-				DownloadHandlerIE(uwr, (UnityWebRequest www)=>{
-					if (string.IsNullOrEmpty(www.error)) {
-						AssetBundle assetBundle =  DownloadHandlerAssetBundle.GetContent(www);
-						asset.Init(assetBundle);
-						// The type argument is not used; scene bundles are simply skipped and the
-						// Lua callback is not called for them.
-						if (assetBundle.isStreamedSceneAssetBundle) {
-                        
-						} else {
-							asset.AssetLoadAsync(path, luaFunc);
-						}
-					} else {
-						Debug.LogError("error info is : " + www.error);
-					}
-				})
-			);
-		}
-	}
-
-	
-	/// <summary>
-	/// 设置图片大小
-	/// </summary>
-	/// <param name="go">Go.</param>
-    public void SetNativeSize(UnityEngine.Object go) {
-        // The object must be a GameObject carrying an Image; anything else throws a null
-        // reference.
-        var image = (go as GameObject).GetComponent<Image>();
-        image.SetNativeSize();
-	}
-
-	/// <summary>
 	/// 加载一个场景
 	/// </summary>
 	/// <returns>The scene.</returns>
@@ -499,12 +227,5 @@ public partial class AssetManager : MonoBehaviour {
 	internal IEnumerator LoadScene(string path, LoadSceneMode mode) {
 		var ao = SceneManager.LoadSceneAsync(path, mode);
 		yield return ao;
-	}
-
-	/// <summary>
-	/// 释放所有资源
-	/// </summary>
-	/// <param name="asset">Asset.</param>
-	public void DestroyLoadedAsset(RyAsset asset) {
 	}
 }

@@ -6,13 +6,15 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
+/// 资源管理器.
 /// Singleton loader that keeps at most mMaxCount bundle loads running at once; further requests
 /// wait in a queue ordered by asset type and request order.
 /// </summary>
-public class AssetManager : MonoBehaviour
+public partial class AssetManager : MonoBehaviour
 {
     protected static AssetManager mInst = null;
 
+    //定义静态单例模式
     public static AssetManager instance
     {
         get
@@ -60,6 +62,9 @@ public class AssetManager : MonoBehaviour
     {
     }
 
+    /// <summary>
+    /// 初始化
+    /// </summary>
     public void Init()
     {
         init = false;
@@ -71,6 +76,7 @@ public class AssetManager : MonoBehaviour
     }
 
     /// <summary>
+    /// 校验一个本地文件路径，如果没有就从StreamAsset里面进行复制
     /// When the packaged version is newer than the one in the data folder, copies every packaged
     /// file that is new or has a changed MD5, then overwrites version.txt and files.txt.
     /// </summary>
@@ -216,6 +222,10 @@ public class AssetManager : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// 需要等待初始化
+    /// </summary>
+    /// <returns></returns>
     public IEnumerator WaitInit()
     {
         while (!init)
@@ -227,9 +237,12 @@ public class AssetManager : MonoBehaviour
 
 
     /// <summary>
+    /// 获取所有的依赖
     /// The asset itself comes first, then its dependencies, so GetAsset(0) on the batch is the
     /// requested bundle.
     /// </summary>
+    /// <returns>The all dependencies.</returns>
+    /// <param name="name">AssetBundle名称.</param>
     public List<string> GetAllDependencies(string name)
     {
         List<string> list = new List<string>();
@@ -238,6 +251,11 @@ public class AssetManager : MonoBehaviour
         return list;
     }
 
+    /// <summary>
+    /// 读取一个AB文件
+    /// </summary>
+    /// <returns>AssetBundle.</returns>
+    /// <param name="path">AB资源对应的名字.</param>
     public RyAsset LoadAsset(string path, AssetPathType pathType,
         AssetComplete completeFun = null, AssetType assetType = AssetType.Default)
     {
@@ -270,6 +288,11 @@ public class AssetManager : MonoBehaviour
         return asset;
     }
 
+    /// <summary>
+    /// Loads the name of the batch asset.
+    /// </summary>
+    /// <returns>The batch asset.</returns>
+    /// <param name="paths">Asset name array.</param>
     public BatchAsset LoadBatchAsset(List<string> paths, AssetPathType pathType,
         BatchComplete completeFun = null, AssetType assetType = AssetType.Default)
     {
@@ -366,18 +389,21 @@ public class AssetManager : MonoBehaviour
         {
             return;
         }
-        // Higher assetType first, then higher PRI, meaning the most recent request; equal items
-        // compare as 1 both ways, so their order is not stable.
+        // Higher assetType first, then higher PRI, meaning the most recent request.
         mAssetsWating.Sort((RyAsset left, RyAsset right) => {
             if (left.assetType > right.assetType)
             {
                 return -1;
             }
+            else if (left.assetType < right.assetType)
+            {
+                return 1;
+            }
             else if (left.PRI > right.PRI)
             {
                 return -1;
             }
-            return 1;
+            return left.PRI < right.PRI ? 1 : 0;
         });
 
 
@@ -389,48 +415,11 @@ public class AssetManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Creates missing parent folders, then overwrites the whole file.
+    /// 加载精灵
     /// </summary>
-    public void WriteFile(string path, LuaInterface.LuaByteBuffer luaBuffer)
-    {
-        string foldPath = System.IO.Path.GetDirectoryName(path);
-        if (!Directory.Exists(foldPath) && foldPath != null)
-            Directory.CreateDirectory(foldPath);
-
-        FileStream file = File.Create(path);
-        file.Write(luaBuffer.buffer, 0, luaBuffer.buffer.Length);
-        file.Close();
-        file.Dispose();
-    }
-
-    public void FileCopy(string source, string target)
-    {
-        using (FileStream fs = new FileStream(source, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
-        {
-            // 5 MB buffer; the file is copied in chunks, so files of any size work.
-            byte[] b = new byte[1024 * 1024 * 5]; //缓冲区 大一点的话  速度会快
-
-            int r = fs.Read(b, 0, b.Length);
-            using (FileStream wl = new FileStream(target, FileMode.Create, FileAccess.Write))
-            {
-                while (r > 0)
-                {
-                    wl.Write(b, 0, r); //写入文件
-                    r = fs.Read(b, 0, b.Length);
-                }
-                wl.Close();
-            }
-            fs.Close();
-        }
-
-    }
-
-    public UnityEngine.Object LoadAssetSpriteSync(string resPath)
-    {
-        UnityEngine.Object o = null;
-        return o;
-
-    }
+    /// <param name="altasName">Path.</param>
+    /// <param name="spriteName">Type.</param>
+    /// <param name="func">Lua func.</param>
     public void LoadAssetSpriteAsync(string altasName, string spriteName, LuaInterface.LuaFunction func)
     {
         StartCoroutine(LoadSpriteSprite(altasName, spriteName, func));
@@ -453,6 +442,10 @@ public class AssetManager : MonoBehaviour
         }
 
     }
+    /// <summary>
+    /// 设置图片大小
+    /// </summary>
+    /// <param name="obj">An Image, or a GameObject carrying one.</param>
     public void SetNativeSize(UnityEngine.Object obj)
     {
         if (obj is Image)
@@ -460,11 +453,20 @@ public class AssetManager : MonoBehaviour
             Image img = obj as Image;
             img.SetNativeSize();
         }
+        else if (obj is GameObject)
+        {
+            var image = (obj as GameObject).GetComponent<Image>();
+            image.SetNativeSize();
+        }
     }
 
+    /// <summary>
+    /// 释放所有资源
+    /// </summary>
+    /// <param name="asset">Asset.</param>
     public void DestroyLoadedAsset(RyAsset asset)
     {
-        if (asset == null && asset.RefCount <= 0)
+        if (asset == null || asset.RefCount > 0)
         {
             return;
         }
@@ -491,4 +493,5 @@ public enum AssetPathType
     Type_Server,
     Type_LocalNoWWW,
     Type_RunAssets,
+    localFilePath,
 }

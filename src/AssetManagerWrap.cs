@@ -30,7 +30,7 @@ public class AssetManagerWrap
 		// the loaders accept.
 		L.RegVar("fileListStr", get_fileListStr, set_fileListStr);
 		L.RegVar("versionStr", get_versionStr, set_versionStr);
-		// Read only from Lua; the value is whatever Awake last assigned.
+		// Read only from Lua; the first read creates the lazy singleton.
 		L.RegVar("instance", get_instance, null);
 		L.EndClass();
 	}
@@ -123,7 +123,7 @@ public class AssetManagerWrap
 				// The path type must be passed as the enum value, not a number or string.
 				AssetPathType arg1 = (AssetPathType)ToLua.CheckObject(L, 3, typeof(AssetPathType));
 				RyAsset o = obj.LoadAsset(arg0, arg1, null, AssetType.Default);
-				// The result may be null when the name is not in the file list, and Lua gets nil.
+				// The result is null only for an empty path, and Lua then gets nil.
 				ToLua.PushObject(L, o);
 				return 1;
 			}
@@ -312,7 +312,8 @@ public class AssetManagerWrap
 			ToLua.CheckArgsCount(L, 2);
 			AssetManager obj = (AssetManager)ToLua.CheckObject<AssetManager>(L, 1);
 			RyAsset arg0 = (RyAsset)ToLua.CheckObject<RyAsset>(L, 2);
-			// The call reaches a method with an empty body, so it releases nothing.
+			// A referenced asset stays; otherwise it leaves the loaded list and the next
+			// LoadAsset of its path loads it anew.
 			obj.DestroyLoadedAsset(arg0);
 			return 0;
 		}

@@ -1,6 +1,7 @@
 using System.IO;
 using UnityEngine;
 /// <summary>
+/// 资源管理的路径
 /// 账号类单例可以不用MonoBehavier,如果是公共管理单例必须用MonoBehavier
 /// </summary>
 public class AssetPath : Singleton<AssetPath> {
@@ -12,6 +13,9 @@ public class AssetPath : Singleton<AssetPath> {
     protected string mLocalNoWWWPath = null;
 
 
+    /// <summary>
+    /// StreamAssetPath目录下路径
+    /// </summary>
     public string streamingAssetsPath
     {
         get
@@ -24,6 +28,11 @@ public class AssetPath : Singleton<AssetPath> {
         }
     }
 
+    /// <summary>
+    /// streaming平台下目录
+    /// - AssetBundle
+    ///     - Windows
+    /// </summary>
     public string streamingAssetsBundlePath
     {
         get
@@ -36,6 +45,9 @@ public class AssetPath : Singleton<AssetPath> {
         }
     }
 
+    /// <summary>
+    /// 本地可读写目录路径
+    /// </summary>
     public string localBundlePath
     {
         get
@@ -48,6 +60,7 @@ public class AssetPath : Singleton<AssetPath> {
             return mLocalBundlePath;
         }
     }
+    //本地路径：加WWW读取的路径
     public string localPath
     {
         get
@@ -75,6 +88,9 @@ public class AssetPath : Singleton<AssetPath> {
             return mServerPath;
         }
     }
+    /// <summary>
+    /// 本地读取路径：通过文件方式（无WWW方式读取文件）
+    /// </summary>
     public string localNoWWWPath
     {
         get
@@ -87,8 +103,10 @@ public class AssetPath : Singleton<AssetPath> {
         }
     }
     /// <summary>
+    /// 根据路径类型获取基础路径
     /// Type_RunAssets and Type_Nothing return null; RyAsset resolves Type_RunAssets itself.
     /// </summary>
+    /// <returns></returns>
     public string GetBasePath(AssetPathType pathType)
     {
         switch (pathType)
@@ -105,13 +123,21 @@ public class AssetPath : Singleton<AssetPath> {
                 return serverPath;
             case AssetPathType.Type_LocalNoWWW:
                 return localNoWWWPath;
+            case AssetPathType.localFilePath:
+                {
+                    // The data folder's bundles, as a plain path for AssetBundle.LoadFromFile.
+                    return localNoWWWPath + "data/";
+                }
         }
         return null;
     }
 
     /// <summary>
+    /// 读取可读写目录中存储的fileList.text
+    /// version.text路径
     /// A file in the data folder takes precedence over the packaged copy.
     /// </summary>
+    /// <returns>The file list string.</returns>
     public string getVersionAndFileListPath(string filePath)
     {
         if (LocalFileExistEx(filePath))
@@ -125,15 +151,25 @@ public class AssetPath : Singleton<AssetPath> {
     }
 
     /// <summary>
+    /// 本地文件是否存在
     /// Checks the root of the data folder; LocalFileExist checks its "data" subfolder, where
     /// bundles are stored.
     /// </summary>
+    /// <param name="filePath">Path.</param>
     public bool LocalFileExistEx(string filePath)
     {
+#if UNITY_WEBGL
+        return false;
+#else
         string fileFullPath = string.Format("{0}{1}", Application.persistentDataPath + "/", filePath);
         return File.Exists(fileFullPath);
+#endif
     }
 
+    /// <summary>
+    /// 本地文件是否存在
+    /// </summary>
+    /// <param name="filePath">Path.</param>
     public bool LocalFileExist(string filePath)
     {
         string fileFullPath = string.Format("{0}{1}", Application.persistentDataPath + "/data/", filePath);

@@ -55,7 +55,7 @@ public class AssetPathWrap
 		{
 			ToLua.CheckArgsCount(L, 2);
 			AssetPath obj = (AssetPath)ToLua.CheckObject<AssetPath>(L, 1);
-			// Only localFilePath gives a real path; other values give an empty string.
+			// Type_Nothing and Type_RunAssets give nil; RyAsset resolves Type_RunAssets itself.
 			AssetPathType arg0 = (AssetPathType)ToLua.CheckObject(L, 2, typeof(AssetPathType));
 			string o = obj.GetBasePath(arg0);
 			LuaDLL.lua_pushstring(L, o);
@@ -75,8 +75,7 @@ public class AssetPathWrap
 			ToLua.CheckArgsCount(L, 2);
 			AssetPath obj = (AssetPath)ToLua.CheckObject<AssetPath>(L, 1);
 			string arg0 = ToLua.CheckString(L, 2);
-			// Throws when the base path has no StreamingAssets segment, including the empty base
-			// path on non-editor builds, and Lua then gets an error.
+			// The data folder's copy when it is there, else the packaged one.
 			string o = obj.getVersionAndFileListPath(arg0);
 			LuaDLL.lua_pushstring(L, o);
 			return 1;
@@ -114,8 +113,7 @@ public class AssetPathWrap
 			ToLua.CheckArgsCount(L, 2);
 			AssetPath obj = (AssetPath)ToLua.CheckObject<AssetPath>(L, 1);
 			string arg0 = ToLua.CheckString(L, 2);
-			// On WebGL the argument is joined to the trimmed base path before checking, so pass a
-			// bare file name there.
+			// Looks in the data folder's data/ subfolder, where bundles are stored.
 			bool o = obj.LocalFileExist(arg0);
 			LuaDLL.lua_pushboolean(L, o);
 			return 1;
@@ -135,8 +133,7 @@ public class AssetPathWrap
 		{
 			o = ToLua.ToObject(L, 1);
 			AssetPath obj = (AssetPath)o;
-			// The value depends on build platform; unknown platforms give an empty string and log
-			// an error.
+			// The packaged files' folder, ending in a slash.
 			string ret = obj.streamingAssetsPath;
 			LuaDLL.lua_pushstring(L, ret);
 			return 1;
@@ -156,7 +153,7 @@ public class AssetPathWrap
 		{
 			o = ToLua.ToObject(L, 1);
 			AssetPath obj = (AssetPath)o;
-			// Outside the editor this is empty, so paths built from it are relative.
+			// The packaged bundles' folder, data/ under streamingAssetsPath.
 			string ret = obj.streamingAssetsBundlePath;
 			LuaDLL.lua_pushstring(L, ret);
 			return 1;
@@ -233,7 +230,7 @@ public class AssetPathWrap
 		{
 			o = ToLua.ToObject(L, 1);
 			AssetPath obj = (AssetPath)o;
-			// On WebGL no file scheme is added; elsewhere the result starts with file scheme.
+			// The data folder as a plain path, with no file scheme.
 			string ret = obj.localNoWWWPath;
 			LuaDLL.lua_pushstring(L, ret);
 			return 1;

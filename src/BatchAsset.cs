@@ -21,16 +21,25 @@ public class BatchAsset
 
             // A path already requested is shared with other batches, so each batch adds its own
             // reference.
-            RyAsset asset = AssetManager.instance.LoadAsset(paths[i], pathType, new AssetComplete(batch.CheckComplete), assetType);
+            RyAsset asset = AssetManager.instance.LoadAsset(paths[i], pathType, null, assetType);
             if (asset == null)
             {
                 continue;
             }
             batch.AddAsset(asset);
             (asset as RyAsset).RefCount++;
+            if (!asset.IsDone)
+            {
+                asset.completeHandler += new AssetComplete(batch.CheckComplete);
+            }
         }
 
         batch.completeHandler += completeFun;
+        // Members that were already loaded call back nothing, so the batch completes here.
+        if (batch.isDone)
+        {
+            batch.CheckComplete(null);
+        }
         return batch;
     }
 
@@ -193,3 +202,5 @@ public class BatchAsset
         }
     }
 }
+
+public delegate void BatchComplete(BatchAsset batch);

@@ -7,7 +7,7 @@ using UnityEngine;
 /// One bundle load through WWW; after completion and a delay it unloads itself once RefCount is
 /// zero.
 /// </summary>
-public class RyAsset
+public partial class RyAsset
 {
     public string assetUrl { get; set; }
     public long PRI { get; set; }
@@ -152,6 +152,7 @@ public class RyAsset
         if (string.IsNullOrEmpty(Error))
         {
             assetResult = AssetResult.SUCCESS;
+            Init(www.assetBundle);
         }
         else
         {
@@ -220,6 +221,14 @@ public class RyAsset
         www.Dispose();
     }
 }
+
+public enum AssetType
+{
+    Default,
+    Scenes,
+}
+
+public delegate void AssetComplete(RyAsset asset);
 
 public enum AssetResult
 {
