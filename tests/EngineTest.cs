@@ -62,8 +62,9 @@ public abstract class EngineTest : IDisposable
     /// </summary>
     protected static AssetManager Manager()
     {
-        Engine.Step(2);
-        return AssetManager.instance;
+        AssetManager am = AssetManager.instance;
+        Engine.Step();
+        return am;
     }
 
     protected static LuaState Lua()
