@@ -275,13 +275,14 @@ public class AudioManager : MonoBehaviour
 
         RyAsset ra = ba.GetAsset(0);
 
+        // Cleared before the result is checked, so a failed load can be retried on the next
+        // request.
+        mLoadingAudio.Remove(audioName);
+
         // Takes the first asset of the first bundle and expects it to be a prefab carrying an
         // AudioSource.
         GameObject audioPrefab = ra.AssetBundle.LoadAsset(ra.AssetBundle.GetAllAssetNames()[0]) as GameObject;
        
-        // Cleared before the result is checked, so a failed load can be retried on the next
-        // request.
-        mLoadingAudio.Remove(audioName);
 
         if (audioPrefab == null)
         {
