@@ -8,7 +8,6 @@ namespace ByteDance.Union
     public enum AdOrientation
     {
         Vertical,
-        Horizontal,
     }
 
     public static class SDK

@@ -110,11 +110,6 @@ namespace UnityEngine
             transform = (Transform)Attach(new Transform());
         }
 
-        public GameObject gameObject
-        {
-            get { return this; }
-        }
-
         public T AddComponent<T>() where T : Component
         {
             return (T)Attach(Activator.CreateInstance<T>());
