@@ -64,7 +64,7 @@ public partial class RyAsset : YieldInstruction {
 			};
 		} else {
 			IEnumerator coroutine;
-			if (type == AssetType.Scenes) {
+			if (type != AssetType.Scenes) {
 
 			} else {
 				// A streamed scene bundle is loaded as an additive scene by name, which requires
@@ -162,7 +162,7 @@ public partial class AssetManager : MonoBehaviour {
 		Byte[] sourceBytes = reader.ReadBytes((int)reader.BaseStream.Length);
 		sourceFile.Close();
 		// write
-		targetFile = new FileStream(aimpath, FileMode.CreateNew, FileAccess.Write);
+		targetFile = new FileStream(aimpath, FileMode.Create, FileAccess.Write);
 		BinaryWriter writer = new BinaryWriter(targetFile);
 		writer.Write(sourceBytes);
 		writer.Close();
@@ -188,9 +188,13 @@ public partial class AssetManager : MonoBehaviour {
             // Read where RyAsset.BeginLoad reads a Type_RunAssets bundle.
             var assetPath = AssetPath.instance.GetBasePath(AssetPath.instance.LocalFileExist(path) ? AssetPathType.localFilePath : AssetPathType.Type_StreamingAssetsBundle);
             assetPath += path;
-            // The bundle is loaded from disk and never unloaded here, so loading the same path
-            // twice fails while the first bundle is still loaded.
+            // The bundle is unloaded again below, keeping its loaded objects, so the same path can
+            // be loaded twice; while a RyAsset holds the bundle, the load fails and null is returned.
             var assetBundle = AssetBundle.LoadFromFile(assetPath);
+            if (assetBundle == null)
+            {
+                return null;
+            }
             asset.Init(assetBundle);
 
             UnityEngine.Object o = null;
@@ -208,6 +212,7 @@ public partial class AssetManager : MonoBehaviour {
                     o = asset.AssetLoad(assets[i]);
                 }
             }
+            assetBundle.Unload(false);
             return o;
         } else {
             Debug.LogError("not find file path!! : " + path);

@@ -201,6 +201,7 @@ public partial class AssetManager : MonoBehaviour
                             WWW copyDataWWW = new WWW(copycurrPath);
                             WriteFile(copyfoldPath, new LuaInterface.LuaByteBuffer
                               (copyDataWWW.bytes));
+                            copyDataWWW.Dispose();
                         }
 
 

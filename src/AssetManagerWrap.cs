@@ -257,7 +257,8 @@ public class AssetManagerWrap
 			AssetManager obj = (AssetManager)ToLua.CheckObject<AssetManager>(L, 1);
 			string arg0 = ToLua.CheckString(L, 2);
 			UnityEngine.Object o = obj.LoadAssetSpriteSync(arg0);
-			// Pushes nil when the name is missing or the bundle had no loadable assets.
+			// Pushes nil when the name is missing, a loaded RyAsset holds the bundle, or the bundle
+			// had no loadable assets.
 			ToLua.Push(L, o);
 			return 1;
 		}

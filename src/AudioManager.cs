@@ -115,9 +115,9 @@ public class AudioManager : MonoBehaviour
                 {
                     pair.Value.Stop();
                 }
-            }
 
-            GameObject.Destroy(pair.Value.gameObject);
+                GameObject.Destroy(pair.Value.gameObject);
+            }
         }
 
         mAudioList.Clear();

@@ -12,6 +12,11 @@ public class BatchAsset
     protected int mRefCount;
     public BatchComplete completeHandler;
     protected List<RyAsset> mAssetList = new List<RyAsset>();
+    /// <summary>
+    /// Set once the members' references are lowered, by Reset or CutAssetRefCount, so they are
+    /// lowered only once.
+    /// </summary>
+    protected bool mReleased;
 
     public static BatchAsset CreateBatch(List<string> paths, AssetPathType pathType, BatchComplete completeFun, AssetType assetType = AssetType.Default)
     {
@@ -22,7 +27,7 @@ public class BatchAsset
             // A path already requested is shared with other batches, so each batch adds its own
             // reference.
             RyAsset asset = AssetManager.instance.LoadAsset(paths[i], pathType, null, assetType);
-            if (asset == null)
+            if (asset == null || batch.mAssetList.Contains(asset))
             {
                 continue;
             }
@@ -45,6 +50,11 @@ public class BatchAsset
 
     public void Reset()
     {
+        if (mReleased)
+        {
+            return;
+        }
+        mReleased = true;
         for (int i = 0; i < mAssetList.Count; ++i)
         {
             RyAsset asset = mAssetList[i];
@@ -187,10 +197,11 @@ public class BatchAsset
 
     protected void CutAssetRefCount()
     {
-        if (!isDone || mRefCount > 0)
+        if (!isDone || mRefCount > 0 || mReleased)
         {
             return;
         }
+        mReleased = true;
         for (int i = 0; i < mAssetList.Count; ++i)
         {
             RyAsset asset = mAssetList[i];

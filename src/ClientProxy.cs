@@ -56,9 +56,18 @@ public class ClientProxy : MonoBehaviour
         LuaInterface.Debugger.Log(path);
         WWW www = new WWW(path);
         yield return www;
-        AssetManager.instance.versionStr = www.text;
+        // A failed load is reported and stops the start, rather than storing an empty text.
+        if (string.IsNullOrEmpty(www.error))
+        {
+            AssetManager.instance.versionStr = www.text;
 
-        versionOk = true;
+            versionOk = true;
+        }
+        else
+        {
+            Debug.LogError(www.error);
+        }
+        www.Dispose();
     }
 
     IEnumerator StartLoadFileListStr()
@@ -67,9 +76,18 @@ public class ClientProxy : MonoBehaviour
         LuaInterface.Debugger.Log(path);
         WWW www = new WWW(path);
         yield return www;
-        AssetManager.instance.fileListStr = www.text;
+        // A failed load is reported and stops the start, rather than storing an empty text.
+        if (string.IsNullOrEmpty(www.error))
+        {
+            AssetManager.instance.fileListStr = www.text;
 
-        fileOk = true;
+            fileOk = true;
+        }
+        else
+        {
+            Debug.LogError(www.error);
+        }
+        www.Dispose();
     }
 
     private void Update()

@@ -42,6 +42,8 @@ public partial class RyAsset
         set
         {
             refCount = value;
+            // Dropping to zero after the post-load delay starts the delayed destroy again.
+            DestoryAssets();
         }
     }
 
@@ -124,6 +126,7 @@ public partial class RyAsset
         {
             UnLoad(false);
             www = null;
+            loaded = false;
         }
 
         string path = string.Empty;
@@ -207,6 +210,8 @@ public partial class RyAsset
         Dispose();
         unloadAll = false;
         isDone = false;
+        loaded = false;
+        destroying = false;
 
         allowDelete = false;
         RefCount = 0;

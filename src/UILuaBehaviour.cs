@@ -125,6 +125,7 @@ public class UILuaBehaviour : MonoBehaviour
             luafunc.Dispose();
             luafunc = null;
             buttons.Remove(go);
+            go.GetComponent<Button>().onClick.RemoveAllListeners();
         }
     }
 
@@ -161,6 +162,7 @@ public class UILuaBehaviour : MonoBehaviour
             luafunc.Dispose();
             luafunc = null;
             toggles.Remove(go);
+            go.GetComponent<Toggle>().onValueChanged.RemoveAllListeners();
         }
     }
 
@@ -171,6 +173,10 @@ public class UILuaBehaviour : MonoBehaviour
             if (item.Value != null)
             {
                 item.Value.Dispose();
+            }
+            if (item.Key != null)
+            {
+                item.Key.GetComponent<Toggle>().onValueChanged.RemoveAllListeners();
             }
         }
 
@@ -184,6 +190,10 @@ public class UILuaBehaviour : MonoBehaviour
             if (item.Value != null)
             {
                 item.Value.Dispose();
+            }
+            if (item.Key != null)
+            {
+                item.Key.GetComponent<Button>().onClick.RemoveAllListeners();
             }
         }
 

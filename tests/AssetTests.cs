@@ -41,6 +41,9 @@ public class AssetTests : EngineTest
         Assert.Equal("local_sprite", local.name);
         Assert.Null(missing);
         Assert.Contains("not find file path!! : common", Log.ToString());
+        Load("atlas");
+        Engine.Step();
+        Assert.Null(lua.Call("AssetManager.LoadAssetSpriteSync", am, "atlas")[0]);
     }
 
     [Fact]
@@ -117,6 +120,25 @@ public class AssetTests : EngineTest
         Assert.False(a.IsDone);
         Assert.NotSame(a, Load("a", new List<string>()));
         Assert.Same(b, Load("b", new List<string>()));
+        b.RefCount = 0;
+        Engine.Step(15);
+        Assert.NotSame(b, Load("b", new List<string>()));
+    }
+
+    [Fact]
+    public void AClearedAssetLoadsItsNewBundleAndUnloadsAgain()
+    {
+        RyAsset a = Load("a", new List<string>());
+        Engine.Step();
+        Assert.Equal("a_sprite", a.LoadAll()[0].name);
+        Engine.Step(25);
+        Write("data/a", "sprite a_new 1 1");
+        am.StartCoroutine(a.BeginLoad());
+        Engine.Step();
+
+        Assert.Equal("a_new", a.LoadAll()[0].name);
+        Engine.Step(25);
+        Assert.False(a.IsDone);
     }
 
     [Fact]
@@ -184,6 +206,10 @@ public class AssetTests : EngineTest
         Assert.Equal(1, held.GetAsset(0).RefCount);
         held.refCount = 0;
         reset.Reset();
+        held.refCount = 1;
+        held.refCount = 0;
+        reset.refCount = 0;
+        BatchAsset.CreateBatch(new List<string> { "a" }, AssetPathType.Type_RunAssets, null).Reset();
 
         Assert.Equal(0, held.GetAsset(0).RefCount);
         Assert.Equal(0, reset.GetAsset(0).RefCount);
@@ -231,8 +257,11 @@ public class AssetTests : EngineTest
         atlas.AssetLoadAsync("btn_ok", new LuaFunction(args => got.Add(args[0])));
         atlas.AssetLoadAsync("btn_cancel", AssetType.Default, new LuaFunction(args => got.Add(args[0])));
         scenes.AssetLoadAsync("Level1", AssetType.Default, null);
-        scenes.AssetLoadAsync("Level2", AssetType.Default, null);
         Assert.Empty(got);
+        Engine.Step(2);
+        Assert.False(SceneManager.GetSceneByName("Level1").isLoaded);
+        scenes.AssetLoadAsync("Level1", AssetType.Scenes, null);
+        scenes.AssetLoadAsync("Level2", AssetType.Scenes, null);
         Engine.Step(2);
 
         Assert.Equal(atlas.objects, got);

@@ -30,4 +30,18 @@ public class StartTests : EngineTest
         Assert.DoesNotContain("[Error]", Log.ToString());
         Assert.Contains("NetClient Disconnect", Log.ToString());
     }
+
+    [Fact]
+    public void AFileListThatFailsToLoadStopsTheStart()
+    {
+        Manifest("data");
+        Write("version.txt", "1.2.3");
+        GameObject go = new GameObject("ClientProxy");
+        go.AddComponent<ClientProxy>();
+        Engine.Step(20);
+
+        Assert.Null(AssetManager.instance.fileListStr);
+        Assert.Null(go.GetComponent<LuaClient>());
+        Assert.Contains("Cannot open file: " + Streaming + "/files.txt", Log.ToString());
+    }
 }

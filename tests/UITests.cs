@@ -58,10 +58,12 @@ public class UITests : EngineTest
         Assert.Equal("sound_click", audio.transform.GetChild(0).name);
         behaviour.RemoveClick(button.gameObject);
         Assert.Throws<LuaException>(() => second.Call());
+        button.onClick.Invoke();
         LuaFunction third = Recorder(calls);
         behaviour.AddButtonClick(button.gameObject, third);
         behaviour.ClearClick();
         Assert.Throws<LuaException>(() => third.Call());
+        button.onClick.Invoke();
     }
 
     [Fact]
@@ -78,8 +80,11 @@ public class UITests : EngineTest
         behaviour.RemoveToggleValueChanged(toggle.gameObject);
         Assert.Throws<LuaException>(() => first.Call());
         behaviour.AddToggleValueChanged(toggle.gameObject, second);
+        toggle.isOn = false;
+        Assert.Equal(2, calls.Count);
         behaviour.ClearToggle();
         Assert.Throws<LuaException>(() => second.Call());
+        toggle.isOn = true;
     }
 
     [Fact]

@@ -39,6 +39,11 @@ namespace UnityEngine.Events
             mListeners.Add(call);
         }
 
+        public void RemoveAllListeners()
+        {
+            mListeners.Clear();
+        }
+
         public void Invoke(T0 arg0)
         {
             foreach (UnityAction<T0> call in mListeners.ToArray())

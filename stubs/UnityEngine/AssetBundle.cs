@@ -33,8 +33,16 @@ namespace UnityEngine
             return Load(File.ReadAllText(path), Path.GetFileName(path));
         }
 
+        /// <summary>
+        /// Null, with an error, while a bundle of the same name is loaded, as in Unity.
+        /// </summary>
         internal static AssetBundle Load(string text, string name)
         {
+            if (sLoaded.Exists(loaded => loaded.name == name))
+            {
+                Debug.LogError("AssetBundle " + name + " is loaded already");
+                return null;
+            }
             AssetBundle bundle = new AssetBundle();
             bundle.name = name;
             AssetBundleManifest manifest = null;
