@@ -40,20 +40,20 @@ public partial class AssetManager : MonoBehaviour
     /// Each RyAsset is in exactly one of these lists: waiting, then loading, then loaded; FindAsset
     /// searches all three so a path is never loaded twice.
     /// </summary>
-    protected List<RyAsset> mAssetsWating = new List<RyAsset>();
+    protected List<RyAsset> mAssetsWaiting = new List<RyAsset>();
     protected List<RyAsset> mAssetsLoading = new List<RyAsset>();
     protected List<RyAsset> mAssetsLoaded = new List<RyAsset>();
     protected int mMaxCount = 4;
 
-    private AssetBundleManifest mainfest = null;
+    private AssetBundleManifest manifest = null;
     public string fileListStr;
     public string versionStr;
+
+    protected int mCurrentPRI;
 
     /// <summary>
     /// mPRI rises on every LoadAsset call, so a later request gets a higher PRI.
     /// </summary>
-    protected int mCurrentPRI;
-
     protected long mPRI;
 
     private bool init = false;
@@ -70,7 +70,7 @@ public partial class AssetManager : MonoBehaviour
         init = false;
         // The "data" bundle holds the AssetBundleManifest that GetAllDependencies needs.
         LoadAsset("data", AssetPathType.Type_RunAssets, (RyAsset ryAsset) => {
-            mainfest = ryAsset.AssetBundle.LoadAsset<AssetBundleManifest>("AssetBundleManifest");
+            manifest = ryAsset.AssetBundle.LoadAsset<AssetBundleManifest>("AssetBundleManifest");
             init = true;
         });
     }
@@ -162,7 +162,7 @@ public partial class AssetManager : MonoBehaviour
                         string[] streamData = streamDataList[i].Split(new char[] { '|' });
 
                         string streamFilePath = streamData[0];
-                        string serverMd5Str = streamData[1];
+                        string streamMd5Str = streamData[1];
                         bool matching = false;
 
                         bool isUpdate = true;
@@ -183,7 +183,7 @@ public partial class AssetManager : MonoBehaviour
                             if (localFilePath == streamFilePath)
                             {
                                 matching = true;
-                                if (localMd5Str == serverMd5Str)
+                                if (localMd5Str == streamMd5Str)
                                 {
                                     isUpdate = false;
                                 }
@@ -194,12 +194,12 @@ public partial class AssetManager : MonoBehaviour
                         if (matching == false || matching == true && isUpdate == true)
                         {
                             // 在localPath下面不能建立目录
-                            string copyfoldPath = string.Format("{0}{1}", Application.persistentDataPath + "/", streamFilePath);
-                            string copycurrPath = string.Format("{0}{1}", Singleton<AssetPath>.GetInstance().streamingAssetsPath, streamFilePath);
+                            string copyTargetPath = string.Format("{0}{1}", Application.persistentDataPath + "/", streamFilePath);
+                            string copySourcePath = string.Format("{0}{1}", Singleton<AssetPath>.GetInstance().streamingAssetsPath, streamFilePath);
 
 
-                            WWW copyDataWWW = new WWW(copycurrPath);
-                            WriteFile(copyfoldPath, new LuaInterface.LuaByteBuffer
+                            WWW copyDataWWW = new WWW(copySourcePath);
+                            WriteFile(copyTargetPath, new LuaInterface.LuaByteBuffer
                               (copyDataWWW.bytes));
                             copyDataWWW.Dispose();
                         }
@@ -209,16 +209,16 @@ public partial class AssetManager : MonoBehaviour
                 }
 
                 // copy file list
-                string fileListPath = string.Format("{0}{1}", Application.persistentDataPath + "/", "version.txt");
-                string fileVersionPath = string.Format("{0}{1}", Singleton<AssetPath>.GetInstance().streamingAssetsPath, "version.txt");
-                WriteFile(fileListPath, new LuaInterface.LuaByteBuffer(
-                    new WWW(fileVersionPath).bytes));
+                string localVersionPath = string.Format("{0}{1}", Application.persistentDataPath + "/", "version.txt");
+                string streamVersionPath = string.Format("{0}{1}", Singleton<AssetPath>.GetInstance().streamingAssetsPath, "version.txt");
+                WriteFile(localVersionPath, new LuaInterface.LuaByteBuffer(
+                    new WWW(streamVersionPath).bytes));
 
 
-                string fileVersionPath2 = string.Format("{0}{1}", Singleton<AssetPath>.GetInstance().streamingAssetsPath, "files.txt");
-                string fileVersionPath3 = string.Format("{0}{1}", Application.persistentDataPath + "/", "files.txt");
-                WriteFile(fileVersionPath3, new LuaInterface.LuaByteBuffer(
-                    new WWW(fileVersionPath2).bytes));
+                string streamFileListPath = string.Format("{0}{1}", Singleton<AssetPath>.GetInstance().streamingAssetsPath, "files.txt");
+                string localFileListPath = string.Format("{0}{1}", Application.persistentDataPath + "/", "files.txt");
+                WriteFile(localFileListPath, new LuaInterface.LuaByteBuffer(
+                    new WWW(streamFileListPath).bytes));
             }
         }
     }
@@ -248,7 +248,7 @@ public partial class AssetManager : MonoBehaviour
     {
         List<string> list = new List<string>();
         list.Add(name);
-        list.AddRange(mainfest.GetAllDependencies(name));
+        list.AddRange(manifest.GetAllDependencies(name));
         return list;
     }
 
@@ -338,9 +338,9 @@ public partial class AssetManager : MonoBehaviour
             }
         }
 
-        for (int i = 0; i < mAssetsWating.Count; ++i)
+        for (int i = 0; i < mAssetsWaiting.Count; ++i)
         {
-            RyAsset asset = mAssetsWating[i];
+            RyAsset asset = mAssetsWaiting[i];
             if (asset == null)
             {
                 continue;
@@ -366,7 +366,7 @@ public partial class AssetManager : MonoBehaviour
         }
         else
         {
-            mAssetsWating.Add(ryAsset);
+            mAssetsWaiting.Add(ryAsset);
         }
 
         return ryAsset;
@@ -386,12 +386,12 @@ public partial class AssetManager : MonoBehaviour
 
         mAssetsLoaded.Add(asset);
 
-        if (mAssetsWating.Count <= 0)
+        if (mAssetsWaiting.Count <= 0)
         {
             return;
         }
         // Higher assetType first, then higher PRI, meaning the most recent request.
-        mAssetsWating.Sort((RyAsset left, RyAsset right) => {
+        mAssetsWaiting.Sort((RyAsset left, RyAsset right) => {
             if (left.assetType > right.assetType)
             {
                 return -1;
@@ -408,8 +408,8 @@ public partial class AssetManager : MonoBehaviour
         });
 
 
-        RyAsset nextAsset = mAssetsWating[0];
-        mAssetsWating.RemoveAt(0);
+        RyAsset nextAsset = mAssetsWaiting[0];
+        mAssetsWaiting.RemoveAt(0);
 
         mAssetsLoading.Add(nextAsset);
         StartCoroutine(nextAsset.BeginLoad());
@@ -418,17 +418,17 @@ public partial class AssetManager : MonoBehaviour
     /// <summary>
     /// 加载精灵
     /// </summary>
-    /// <param name="altasName">Path.</param>
-    /// <param name="spriteName">Type.</param>
+    /// <param name="atlasName">Atlas bundle name.</param>
+    /// <param name="spriteName">Sprite name.</param>
     /// <param name="func">Lua func.</param>
-    public void LoadAssetSpriteAsync(string altasName, string spriteName, LuaInterface.LuaFunction func)
+    public void LoadAssetSpriteAsync(string atlasName, string spriteName, LuaInterface.LuaFunction func)
     {
-        StartCoroutine(LoadSpriteSprite(altasName, spriteName, func));
+        StartCoroutine(LoadSprite(atlasName, spriteName, func));
     }
-    private IEnumerator LoadSpriteSprite(string altasName, string spriteName, LuaInterface.LuaFunction func)
+    private IEnumerator LoadSprite(string atlasName, string spriteName, LuaInterface.LuaFunction func)
     {
         // Bundle names are lower-cased to match the manifest entries.
-        List<string> pathList = GetAllDependencies(altasName.ToLower());
+        List<string> pathList = GetAllDependencies(atlasName.ToLower());
         BatchAsset batchAsset = LoadBatchAsset(pathList, AssetPathType.Type_RunAssets, null, AssetType.Default);
         yield return StartCoroutine(batchAsset.Wating());
         // Loads all objects from each finished bundle so dependencies are ready before the sprite

@@ -138,23 +138,23 @@ public class CsjAdManager : MonoBehaviour
         // {"method_name":"GoogleCallBack","method_params":"{\"code\":\"0\"}"}.
         JsonData jd = new JsonData();
         jd["method_name"] = "GoogleCallBack";
-        JsonData dt2 = new JsonData();
-        dt2["code"] = code;
-        jd["method_params"] = dt2.ToJson();
+        JsonData methodParams = new JsonData();
+        methodParams["code"] = code;
+        jd["method_params"] = methodParams.ToJson();
         LuaClient.Instance.CallLuaFunc("OnExternalMessage", jd.ToJson());
     }
 	private sealed class ExpressRewardVideoAdListener: IRewardVideoAdListener {
-		private CsjAdManager example;
+		private CsjAdManager manager;
 
-		public ExpressRewardVideoAdListener(CsjAdManager example)
+		public ExpressRewardVideoAdListener(CsjAdManager manager)
 		{
-			this.example = example;
+			this.manager = manager;
 		}
 
 		public void OnError(int code, string message)
 		{
 			Debug.LogError("OnRewardError: " + message);
-			example.CallBackToLua("1");
+			manager.CallBackToLua("1");
 		}
 
 		public void OnRewardVideoAdLoad(RewardVideoAd ad)
@@ -162,8 +162,8 @@ public class CsjAdManager : MonoBehaviour
 			Debug.Log("OnRewardVideoAdLoad");
 			// Unlike RewardVideoAdListener, this reports success as soon as the ad loads and never
 			// stores it in rewardAd.
-			ad.SetRewardAdInteractionListener(new RewardAdInteractionListener(example));
-			example.CallBackToLua("0");
+			ad.SetRewardAdInteractionListener(new RewardAdInteractionListener(manager));
+			manager.CallBackToLua("0");
 		}
 
 		public void OnExpressRewardVideoAdLoad(ExpressRewardVideoAd ad)
@@ -178,25 +178,25 @@ public class CsjAdManager : MonoBehaviour
 
     private sealed class RewardVideoAdListener : IRewardVideoAdListener
     {
-        private CsjAdManager example;
+        private CsjAdManager manager;
 
-        public RewardVideoAdListener(CsjAdManager example)
+        public RewardVideoAdListener(CsjAdManager manager)
         {
-            this.example = example;
+            this.manager = manager;
         }
 
         public void OnError(int code, string message)
         {
             Debug.LogError("OnRewardError: " + message);
-            example.CallBackToLua("1");
+            manager.CallBackToLua("1");
         }
 
         public void OnRewardVideoAdLoad(RewardVideoAd ad)
         {
             Debug.Log("OnRewardVideoAdLoad");
-            ad.SetRewardAdInteractionListener(new RewardAdInteractionListener(example));
+            ad.SetRewardAdInteractionListener(new RewardAdInteractionListener(manager));
             // Lua is not told here; code "0" is sent only once the video is cached.
-            example.rewardAd = ad;
+            manager.rewardAd = ad;
         }
 
         public void OnExpressRewardVideoAdLoad(ExpressRewardVideoAd ad)
@@ -208,27 +208,27 @@ public class CsjAdManager : MonoBehaviour
             Debug.Log("OnRewardVideoCached");
             // The cached callback can come without a stored ad; Lua still gets "0" in that case,
             // while ShowRewardAd will refuse.
-            if (example.rewardAd != null)
+            if (manager.rewardAd != null)
             {
-                example.rewardAd.IsDownloaded = true;
+                manager.rewardAd.IsDownloaded = true;
             }
-            example.CallBackToLua("0");
+            manager.CallBackToLua("0");
         }
     }
 
     private sealed class RewardAdInteractionListener : IRewardAdInteractionListener
     {
-        private CsjAdManager example;
+        private CsjAdManager manager;
 
-        public RewardAdInteractionListener(CsjAdManager example)
+        public RewardAdInteractionListener(CsjAdManager manager)
         {
-            this.example = example;
+            this.manager = manager;
         }
 
         public void OnAdShow()
         {
             Debug.Log("rewardVideoAd show");
-            example.CallBackToLua("2");
+            manager.CallBackToLua("2");
         }
 
         public void OnAdVideoBarClick()
@@ -241,22 +241,22 @@ public class CsjAdManager : MonoBehaviour
             Debug.Log("rewardVideoAd close");
             // Lua is told before the ad is disposed and cleared, and clearing it is what allows
             // the next LoadRewardAd.
-            example.CallBackToLua("4");
-            example.rewardAd.Dispose();
-            example.rewardAd = null;
+            manager.CallBackToLua("4");
+            manager.rewardAd.Dispose();
+            manager.rewardAd = null;
         }
 
         public void OnVideoComplete()
         {
             Debug.Log("rewardVideoAd complete");
-            example.CallBackToLua("5");
+            manager.CallBackToLua("5");
         }
 
         public void OnVideoError()
         {
 
             Debug.LogError("rewardVideoAd error");
-            example.CallBackToLua("3");
+            manager.CallBackToLua("3");
         }
 
         public void OnRewardVerify(bool rewardVerify, int rewardAmount, string rewardName)

@@ -43,7 +43,7 @@ public partial class RyAsset
         {
             refCount = value;
             // Dropping to zero after the post-load delay starts the delayed destroy again.
-            DestoryAssets();
+            DestroyAssets();
         }
     }
 
@@ -172,21 +172,21 @@ public partial class RyAsset
         yield return new WaitForSeconds(1);
         allowDelete = true;
 
-        DestoryAssets();
+        DestroyAssets();
     }
 
-    protected void DestoryAssets()
+    protected void DestroyAssets()
     {
         // destroying stops a second delayed destroy from starting while one is pending.
         if (refCount > 0 || !allowDelete || destroying)
         {
             return;
         }
-        AssetManager.instance.StartCoroutine(DelayDestoryAssets());
+        AssetManager.instance.StartCoroutine(DelayDestroyAssets());
     }
 
     private bool destroying = false;
-    protected IEnumerator DelayDestoryAssets()
+    protected IEnumerator DelayDestroyAssets()
     {
         destroying = true;
         yield return new WaitForSeconds(1);
