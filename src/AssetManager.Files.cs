@@ -55,18 +55,15 @@ public partial class AssetManager : MonoBehaviour {
 			Directory.CreateDirectory(dir);
 		}
 		
-		FileStream sourceFile;
-		FileStream targetFile;
 		// read
-		sourceFile = new FileStream(path, FileMode.Open, FileAccess.Read);
-		BinaryReader reader;
-		reader = new BinaryReader(sourceFile);
+		FileStream sourceFile = new FileStream(path, FileMode.Open, FileAccess.Read);
+		BinaryReader reader = new BinaryReader(sourceFile);
 		// The whole source is read into memory at once; files over int.MaxValue bytes do not fit
 		// this cast.
 		Byte[] sourceBytes = reader.ReadBytes((int)reader.BaseStream.Length);
 		sourceFile.Close();
 		// write
-		targetFile = new FileStream(aimpath, FileMode.Create, FileAccess.Write);
+		FileStream targetFile = new FileStream(aimpath, FileMode.Create, FileAccess.Write);
 		BinaryWriter writer = new BinaryWriter(targetFile);
 		writer.Write(sourceBytes);
 		writer.Close();
@@ -134,7 +131,6 @@ public partial class AssetManager : MonoBehaviour {
 	/// <param name="path">Path.</param>
 	/// <param name="mode">Mode.</param>
 	internal IEnumerator LoadScene(string path, LoadSceneMode mode) {
-		var ao = SceneManager.LoadSceneAsync(path, mode);
-		yield return ao;
+		yield return SceneManager.LoadSceneAsync(path, mode);
 	}
 }

@@ -191,7 +191,7 @@ public partial class AssetManager : MonoBehaviour
                             }
                         }
                         // 版本不匹配
-                        if (matching == false || matching == true && isUpdate == true)
+                        if (!matching || isUpdate)
                         {
                             // 在localPath下面不能建立目录
                             string copyTargetPath = string.Format("{0}{1}", Application.persistentDataPath + "/", streamFilePath);
@@ -209,8 +209,8 @@ public partial class AssetManager : MonoBehaviour
                 }
 
                 // copy file list
-                string localVersionPath = string.Format("{0}{1}", Application.persistentDataPath + "/", "version.txt");
-                string streamVersionPath = string.Format("{0}{1}", Singleton<AssetPath>.GetInstance().streamingAssetsPath, "version.txt");
+                string localVersionPath = string.Format("{0}{1}", Application.persistentDataPath + "/", versionFileName);
+                string streamVersionPath = string.Format("{0}{1}", Singleton<AssetPath>.GetInstance().streamingAssetsPath, versionFileName);
                 WriteFile(localVersionPath, new LuaInterface.LuaByteBuffer(
                     new WWW(streamVersionPath).bytes));
 
@@ -297,8 +297,7 @@ public partial class AssetManager : MonoBehaviour
     public BatchAsset LoadBatchAsset(List<string> paths, AssetPathType pathType,
         BatchComplete completeFun = null, AssetType assetType = AssetType.Default)
     {
-        BatchAsset asset = BatchAsset.CreateBatch(paths, pathType, completeFun, assetType);
-        return asset;
+        return BatchAsset.CreateBatch(paths, pathType, completeFun, assetType);
     }
 
     protected RyAsset FindAsset(string path, AssetPathType pathType)
@@ -357,7 +356,7 @@ public partial class AssetManager : MonoBehaviour
         ryAsset.pathType = pathType;
         // LoadNext is added before any caller handler, so the next queued load starts before
         // caller callbacks run.
-        ryAsset.completeHandler += new AssetComplete(LoadNext);
+        ryAsset.completeHandler += LoadNext;
         // At most mMaxCount (4) loads run together; the rest wait for LoadNext.
         if (mAssetsLoading.Count < mMaxCount)
         {

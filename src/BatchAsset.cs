@@ -32,10 +32,10 @@ public class BatchAsset
                 continue;
             }
             batch.AddAsset(asset);
-            (asset as RyAsset).RefCount++;
+            asset.RefCount++;
             if (!asset.IsDone)
             {
-                asset.completeHandler += new AssetComplete(batch.CheckComplete);
+                asset.completeHandler += batch.CheckComplete;
             }
         }
 

@@ -35,7 +35,7 @@ public class CsjAdManager : MonoBehaviour
                 tran.localPosition = Vector3.zero;
                 tran.localEulerAngles = Vector3.zero;
                 tran.localScale = Vector3.one;
-                mInst = (CsjAdManager)go.AddComponent<CsjAdManager>();
+                mInst = go.AddComponent<CsjAdManager>();
             }
             return mInst;
 

@@ -57,7 +57,7 @@ public class ExternalInterface : MonoBehaviour
         Debug.Log("ExtraInterfaceAndroidImpl CallNativeMethod methodName: " + methodName + " param: " + param);
         AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         AndroidJavaObject currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
-        currentActivity.Call(methodName, new object[] { param });
+        currentActivity.Call(methodName, param);
     }
 
     public string CallNativeReturnMethod(string methodName, string param)

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using System.Collections;
 using System.Collections.Generic;
 using LuaInterface;
 
@@ -60,14 +59,10 @@ public partial class RyAsset : YieldInstruction {
 				}
 			};
 		} else {
-			IEnumerator coroutine;
-			if (type != AssetType.Scenes) {
-
-			} else {
+			if (type == AssetType.Scenes) {
 				// A streamed scene bundle is loaded as an additive scene by name, which requires
 				// that name to match a scene in the bundle.
-				coroutine = AssetManager.instance.LoadScene(name, LoadSceneMode.Additive);
-				AssetManager.instance.StartCoroutine(coroutine);
+				AssetManager.instance.StartCoroutine(AssetManager.instance.LoadScene(name, LoadSceneMode.Additive));
 			}
 
 		}

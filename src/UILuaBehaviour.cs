@@ -123,7 +123,6 @@ public class UILuaBehaviour : MonoBehaviour
         if (buttons.TryGetValue(go, out luafunc))
         {
             luafunc.Dispose();
-            luafunc = null;
             buttons.Remove(go);
             go.GetComponent<Button>().onClick.RemoveAllListeners();
         }
@@ -160,7 +159,6 @@ public class UILuaBehaviour : MonoBehaviour
         if (toggles.TryGetValue(go, out luafunc))
         {
             luafunc.Dispose();
-            luafunc = null;
             toggles.Remove(go);
             go.GetComponent<Toggle>().onValueChanged.RemoveAllListeners();
         }
